@@ -68,6 +68,7 @@ namespace ToolPane
             toolPart.WebPartToEdit = webPart;
             form.Controls.Add(toolPart);
             toolPart.SyncChanges();
+            // the page's PreRender step: until it has run, Mono renders every validator's message
             typeof(Control).GetMethod("PreRenderRecursiveInternal", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null);
             return toolPart;
         }
