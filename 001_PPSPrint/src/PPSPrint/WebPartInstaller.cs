@@ -66,7 +66,7 @@ namespace PPSPrint
             {
                 var inFileName = Path.Combine(targetDir, addOnFileName);
                 Directory.CreateDirectory(patch);
-                File.Copy(inFileName, outFileName);
+                File.Copy(inFileName, outFileName, true);
             }
             else
             {
@@ -79,6 +79,7 @@ namespace PPSPrint
             p.StartInfo = si;
             p.Start();
             p.WaitForExit();
+            p.Close();
         }
         public override void Install(System.Collections.IDictionary stateSaver)
         {

@@ -124,7 +124,7 @@ namespace PrintDashboardWebPart
 
         private bool IsEnvelopePaper(string paperName)
         {
-            Regex checkForEnvelopePapers = new Regex(@"envelope|env.",RegexOptions.IgnoreCase);
+            Regex checkForEnvelopePapers = new Regex(@"envelope|env\.",RegexOptions.IgnoreCase);
             if (checkForEnvelopePapers.IsMatch(paperName))
                 return true;
 
