@@ -51,8 +51,7 @@ namespace Cyrevik.Common
             byte[] keyInBytes = Encoding.UTF8.GetBytes(key);
             int keyLen = GetSuitableKeyLenght(algorithm.LegalKeySizes, keyInBytes.Length*8);
             rgbKey = PrepareBlock(keyLen, key);
-            int blockSize = algorithm.BlockSize;
-            rgbIV = PrepareBlock(blockSize, key);
+            rgbIV = PrepareBlock(algorithm.BlockSize, key);
 
             this.algorithm = algorithm;
 
@@ -75,9 +74,8 @@ namespace Cyrevik.Common
             if (data == null)
             {
                 throw new ArgumentNullException("data");
-            };
-            var dt =  Encoding.UTF8.GetBytes(data);
-            return Convert.ToBase64String(Encrypt(dt));
+            }
+            return Convert.ToBase64String(Encrypt(Encoding.UTF8.GetBytes(data)));
         }
 
         public byte[] Decrypt(byte[] data)
@@ -107,8 +105,7 @@ namespace Cyrevik.Common
             {
                 return string.Empty;
             }
-            byte[] dt = Convert.FromBase64String(data);
-            return Encoding.UTF8.GetString(Decrypt(dt));
+            return Encoding.UTF8.GetString(Decrypt(Convert.FromBase64String(data)));
         }
 
         #region Private Helpers
@@ -121,29 +118,27 @@ namespace Cyrevik.Common
 
         private bool CheckKeyLength(int bitCount, KeySizes[] keySizes)
         {
-            bool isAvailable = true;
+            bool searching = true;
             foreach (KeySizes keySize in keySizes)
             {
                 if (bitCount >= keySize.MinSize && bitCount <= keySize.MaxSize)
                 {
                     if (keySize.SkipSize != 0)
                     {
-                        {
-                            if ((bitCount - keySize.MinSize) % keySize.SkipSize == 0)
-                                isAvailable = false;
-                        }
+                        if ((bitCount - keySize.MinSize) % keySize.SkipSize == 0)
+                            searching = false;
                     }
                     else
                     {
-                        isAvailable = false;
+                        searching = false;
                     }
                 }
-                if (!isAvailable)
+                if (!searching)
                 {
                     break;
                 }
             }
-            return !isAvailable;
+            return !searching;
         }
 
         private bool IsIVSizeCorrect(SymmetricAlgorithm algorithm, byte[] rgbIV)
