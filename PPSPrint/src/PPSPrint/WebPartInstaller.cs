@@ -60,18 +60,18 @@ namespace PPSPrint
             string webUrl, siteUrl;
             ReadRegistryKey(out webUrl, out siteUrl);
             var sysDir = Environment.GetEnvironmentVariable("SystemDrive");
-            var patch = sysDir + addOnDir;
-            var outFileName = Path.Combine(patch, addOnFileName);
+            var path = sysDir + addOnDir;
+            var outFileName = Path.Combine(path, addOnFileName);
             if (install)
             {
                 var inFileName = Path.Combine(targetDir, addOnFileName);
-                Directory.CreateDirectory(patch);
+                Directory.CreateDirectory(path);
                 File.Copy(inFileName, outFileName, true);
             }
             else
             {
                 File.Delete(outFileName);
-                Directory.Delete(patch);
+                Directory.Delete(path);
             }
             var si = new ProcessStartInfo(targetDir + "setup.bat", String.Format("{0} /weburl {1} /siteurl {2}", install ? @"/install": @"/uninstall", webUrl, siteUrl));
             si.UseShellExecute = true;

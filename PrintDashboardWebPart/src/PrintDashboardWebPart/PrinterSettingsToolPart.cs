@@ -157,20 +157,20 @@ namespace PrintDashboardWebPart
 
 		private TableRow CreateTextPrintButtonControl()
 		{
-			TableRow reportRow = new TableRow();
-			TableCell reportCell = new TableCell();
+			TableRow titleRow = new TableRow();
+			TableCell titleCell = new TableCell();
 			
-			reportCell.Controls.Add(new LiteralControl("<div class=\"UserSectionHead\"><b>Title print button:</b></div>"));
-			reportCell.Controls.Add(new LiteralControl("<div class=\"UserSectionBody\"><div class=\"UserControlGroup\"><nobr>"));
+			titleCell.Controls.Add(new LiteralControl("<div class=\"UserSectionHead\"><b>Title print button:</b></div>"));
+			titleCell.Controls.Add(new LiteralControl("<div class=\"UserSectionBody\"><div class=\"UserControlGroup\"><nobr>"));
 			titlePrintButton = new TextBox();
 			titlePrintButton.CssClass = "UserInput";
 
-			reportCell.Controls.Add(titlePrintButton);
-			reportCell.Controls.Add(new LiteralControl("</nobr></div></div>"));
+			titleCell.Controls.Add(titlePrintButton);
+			titleCell.Controls.Add(new LiteralControl("</nobr></div></div>"));
 
-			reportRow.Cells.Add(reportCell);
+			titleRow.Cells.Add(titleCell);
 
-			return reportRow;
+			return titleRow;
 		}
 
 		private TableRow CreatePapersControl()
